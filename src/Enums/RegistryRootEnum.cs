@@ -1,0 +1,14 @@
+namespace Installer.Enums
+{
+    /// <summary>
+    /// Represents possible root key branches.
+    /// </summary>
+    public enum RegistryRootEnum
+    {
+        HKCR = 0,
+        HKCU = 1,
+        HKLM = 2,
+        HKU = 3,
+        HKCC = 4,
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Installer.Interfaces
+{
+    interface IPluginManager
+    {
+        IEnumerable<IPlugin> GetPluginCollection();
+    }
+}
