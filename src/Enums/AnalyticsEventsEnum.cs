@@ -89,6 +89,16 @@ namespace Installer.Enums
         /// </summary>
         SwitchTrackingOff = 16,
 
+        /// <summary>
+        /// The user allowed analytics: the same event as SwitchTrackingOn.
+        /// </summary>
+        AnalyticsSettingsEnabled = SwitchTrackingOn,
+
+        /// <summary>
+        /// The user disabled analytics: the same event as SwitchTrackingOff.
+        /// </summary>
+        AnalyticsSettingsDisabled = SwitchTrackingOff,
+
         FatalError = 17,
 
         LicenseAccepted = 18,

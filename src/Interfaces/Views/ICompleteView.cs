@@ -1,0 +1,9 @@
+namespace Installer.Interfaces.Views
+{
+    /// <summary>
+    /// Specifies the complete view of the Wizard core.
+    /// </summary>
+    public interface ICompleteView : IView
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Installer.Interfaces.Views
+{
+    /// <summary>
+    /// Specifies the progress view of the Wizard core.
+    /// </summary>
+    public interface IProgressView : IView
+    {
+    }
+}

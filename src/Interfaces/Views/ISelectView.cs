@@ -1,0 +1,9 @@
+namespace Installer.Interfaces.Views
+{
+    /// <summary>
+    /// Specifies the select view of the Wizard core.
+    /// </summary>
+    public interface ISelectView : IView
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Installer.Interfaces.Views
+{
+    /// <summary>
+    /// Specifies a view of the Wizard core.
+    /// </summary>
+    public interface IView
+    {
+    }
+}
