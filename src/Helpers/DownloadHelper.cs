@@ -10,11 +10,10 @@ namespace Installer.Helpers
     /// </summary>
     public class DownloadHelper
     {
+        private readonly string _filePath;
         private WebClient _client;
 
         public string SourceUrl { get; }
-
-        private readonly string _filePath;
 
         public bool IsCanceled { get; private set; }
 

@@ -10,9 +10,9 @@ namespace Installer.Helpers
     /// </summary>
     public class ZipHelper
     {
-        public string SourceFile { get; }
-
         private readonly string _folderPath;
+
+        public string SourceFile { get; }
 
         public bool IsCanceled { get; private set; }
 
