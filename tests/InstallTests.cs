@@ -185,13 +185,17 @@ namespace Installer.Tests
         }
 
         [Fact]
-        public void MissingFileIsAProtocolError()
+        public void FailedDownloadAndExtractAreReported()
         {
             Assert.False(WebHelper.TryGetContentLengthFromUrl(_server.Url + "fast/" + FileNames.DataZip, out _, out Exception lengthError));
             Assert.Equal(WebExceptionStatus.ProtocolError, Assert.IsType<WebException>(lengthError).Status);
 
             var downloadError = TestSupport.Download(_server.Url + "fast/" + FileNames.DataZip, Path.Combine(Temp, FileNames.DataZip));
             Assert.Equal(WebExceptionStatus.ProtocolError, Assert.IsType<WebException>(downloadError).Status);
+
+            var badZip = Path.Combine(_root, FileNames.DataZip);
+            File.WriteAllText(badZip, "not a zip");
+            Assert.IsType<InvalidDataException>(TestSupport.Extract(badZip, InstallFolder));
         }
 
         [Fact]
