@@ -181,7 +181,7 @@ namespace Installer.Tests
             Assert.False(NewAppInstallInfo("2.x").IsValid());
             Assert.False(new InstallerInfo { Version = "", InstallerUrl = "a", InstallerFastUrl = "b" }.IsValid());
             Assert.Null(WebHelper.GetXmlData<AppInstallInfo>(Path.Combine(_root, FileNames.AppInstallInfoXml)));
-            Assert.Null(WebHelper.GetXmlData<AppInstallInfo>(_server.Url + FileNames.AppInstallInfoXml));
+            Assert.Throws<WebException>(() => WebHelper.GetXmlData<AppInstallInfo>(_server.Url + FileNames.AppInstallInfoXml));
         }
 
         [Fact]

@@ -11,6 +11,7 @@ namespace Installer.Helpers
     {
         /// <summary>
         /// Returns the xml data at the url or path, or null when it can not be read.
+        /// The WebException of an http url (no connection, 404) reaches the caller.
         /// </summary>
         public static T GetXmlData<T>(string urlOrPath) where T : class
         {
@@ -25,6 +26,10 @@ namespace Installer.Helpers
             catch (Exception exception)
             {
                 LogHelper.Debug($"Can not read [{urlOrPath}]: {exception.Message}");
+                if (exception is WebException && urlOrPath.StartsWith("http", StringComparison.OrdinalIgnoreCase))
+                {
+                    throw;
+                }
                 return null;
             }
         }
