@@ -35,8 +35,8 @@ namespace Installer.Tests
             Assert.Equal(service.GetPluginCollection(), service.GetPluginCollection());
             var photoshop = service.GetPluginCollection().Single(p => p.Id == PluginEnum.Photoshop);
             Assert.True(photoshop.IsAppDetected);
+            Assert.True(photoshop.SelectedForInstall);
 
-            photoshop.SelectedForInstall = true;
             service.InstallPlugins(exe);
             Assert.Equal("filter", File.ReadAllText(Path.Combine(host, "Plug-ins", "App", "a.8bf")));
 

@@ -27,6 +27,7 @@ namespace Installer.Plugins
             DisplayName = displayName;
             _productName = productName;
             ApplicationName = applicationName;
+            SelectedForInstall = IsAppDetected;
         }
 
         public PluginEnum Id { get; }
