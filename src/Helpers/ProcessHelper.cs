@@ -76,7 +76,7 @@ namespace Installer.Helpers
         {
             return new[] { custom.ApplicationName, custom.LegacyCustomApplicationName }
                 .Where(name => !string.IsNullOrEmpty(name))
-                .FirstOrDefault(name => Process.GetProcessesByName(Path.GetFileNameWithoutExtension(ToExeName(name))).Any())
+                .FirstOrDefault(name => Process.GetProcessesByName(name).Any())
                 ?? string.Empty;
         }
 
