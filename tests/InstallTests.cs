@@ -196,6 +196,10 @@ namespace Installer.Tests
             var badZip = Path.Combine(_root, FileNames.DataZip);
             File.WriteAllText(badZip, "not a zip");
             Assert.IsType<InvalidDataException>(TestSupport.Extract(badZip, InstallFolder));
+
+            File.WriteAllBytes(badZip, TestSupport.Zip(new Dictionary<string, string> { { "../Outside.txt", "x" } }));
+            Assert.IsType<IOException>(TestSupport.Extract(badZip, InstallFolder));
+            Assert.False(File.Exists(Path.Combine(_root, "Outside.txt")));
         }
 
         [Fact]

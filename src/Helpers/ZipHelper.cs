@@ -59,7 +59,11 @@ namespace Installer.Helpers
                 for (int index = 0; index < archive.Entries.Count && !IsCanceled; index++)
                 {
                     var entry = archive.Entries[index];
-                    string path = Path.Combine(_folderPath, entry.FullName);
+                    string path = Path.GetFullPath(Path.Combine(_folderPath, entry.FullName));
+                    if (!path.StartsWith(Path.GetFullPath(_folderPath).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
+                    {
+                        throw new IOException($"The entry [{entry.FullName}] is outside the folder [{_folderPath}]");
+                    }
                     if (string.IsNullOrEmpty(entry.Name))
                     {
                         Directory.CreateDirectory(path);
