@@ -94,10 +94,10 @@ namespace Installer.Helpers
                 "Exit".Translate(), MessageBoxButton.YesNo) == MessageBoxResult.Yes;
         }
 
-        public static void AskTryAgainConfirmation()
+        public static bool AskTryAgainConfirmation()
         {
-            MessageBox.Show("Please check your internet connection and press OK to try again.".Translate(),
-                "We're having trouble connecting.".Translate(), MessageBoxButton.OK);
+            return MessageBox.Show("Please check your internet connection and press OK to try again.".Translate(),
+                "We're having trouble connecting.".Translate(), MessageBoxButton.OKCancel) == MessageBoxResult.OK;
         }
 
         public static string ToExeName(string appName)

@@ -964,8 +964,12 @@ namespace Installer.Models
                     case WebExceptionStatus.NameResolutionFailure:
                     case WebExceptionStatus.Timeout:
                     case WebExceptionStatus.ConnectFailure:
-                        ProcessHelper.AskTryAgainConfirmation();
-                        _downloader.StartDownload();
+                        if (ProcessHelper.AskTryAgainConfirmation())
+                        {
+                            _downloader.StartDownload();
+                            return;
+                        }
+                        OnFatalError(errorString, ex);
                         return;
                     case WebExceptionStatus.ProtocolError:
                         message = "Failed connect to server. Try again later.".Translate();
