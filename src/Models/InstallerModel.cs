@@ -514,6 +514,10 @@ namespace Installer.Models
                 MessageBox.Show("There isn't enough storage space available to install <AppName>.".Translate(), caption);
                 OnFatalError("Not enough disk space.");
             }
+            else if (!IsError)
+            {
+                OnFatalError("Can not get the required size.");
+            }
         }       
 
         private void InitNextFile(ExternalFilesEnum currentFileId)
