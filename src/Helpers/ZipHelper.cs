@@ -54,13 +54,14 @@ namespace Installer.Helpers
 
         private void Extract(bool overwrite)
         {
+            string folder = Path.GetFullPath(_folderPath).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             using (var archive = ZipFile.OpenRead(SourceFile))
             {
                 for (int index = 0; index < archive.Entries.Count && !IsCanceled; index++)
                 {
                     var entry = archive.Entries[index];
                     string path = Path.GetFullPath(Path.Combine(_folderPath, entry.FullName));
-                    if (!path.StartsWith(Path.GetFullPath(_folderPath).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
+                    if (!path.StartsWith(folder, StringComparison.OrdinalIgnoreCase))
                     {
                         throw new IOException($"The entry [{entry.FullName}] is outside the folder [{_folderPath}]");
                     }
