@@ -35,7 +35,7 @@ namespace Installer.Models
         private bool _isRebootForced;
 
         public long RequiredSize { get; private set; } = -1;
-        private bool _isRepair => ApplicationHelper.Startup.IsRepair || _installAction == InstallActionEnum.Repair;
+        private bool IsRepair => ApplicationHelper.Startup.IsRepair || _installAction == InstallActionEnum.Repair;
         public bool IsError { get; private set; } = false;
 
         public event Action<InstallActionEnum> InstallActionChanged;
@@ -48,7 +48,7 @@ namespace Installer.Models
 
         public IEnumerable<IPlugin> GetPlugins()
         {
-            ReinitPluginSevice();
+            ReinitPluginService();
             return _pluginService?.GetPluginCollection() ?? new List<IPlugin>();
         }
 
@@ -96,11 +96,11 @@ namespace Installer.Models
             long bitSizeRedistributables = 0;
             long bitSizeData = 0;
 
-            bool isNetFrameworkInstanllationNeeded = !IsNecessaryNetFrameworkInstalled();
+            bool isNetFrameworkInstallationNeeded = !IsNecessaryNetFrameworkInstalled();
 
             if (ApplicationHelper.Data.IsEmbeddedInstaller)
             {
-                if (isNetFrameworkInstanllationNeeded)
+                if (isNetFrameworkInstallationNeeded)
                 {
                     if (!ResourceHelper.TryGetEmbeddedResourceLength(ResourceHelper.FrameworkZipResourceName, out bitSizeFrameworkExpanded))
                     {
@@ -120,14 +120,14 @@ namespace Installer.Models
             }
             else
             {
-                if (_appInstallInfo == null && !_isRepair)
+                if (_appInstallInfo == null && !IsRepair)
                 {
                     return false;
                 }
 
                 UrlHelper.Init(!ApplicationHelper.Startup.IsUpdate && !(_installAction == InstallActionEnum.Update) );
 
-                if (isNetFrameworkInstanllationNeeded)
+                if (isNetFrameworkInstallationNeeded)
                 {
                     if (!TryGetExternalFileLength(ExternalFilesEnum.Framework, out bitSizeFrameworkExpanded))
                     {
@@ -146,8 +146,8 @@ namespace Installer.Models
                 }
             }
 
-            var compressedFilesKoefficient = isNetFrameworkInstanllationNeeded ? 3 : 1;
-            var bitSizeFramework = (long)(bitSizeFrameworkExpanded * compressedFilesKoefficient);
+            var compressedFilesCoefficient = isNetFrameworkInstallationNeeded ? 3 : 1;
+            var bitSizeFramework = (long)(bitSizeFrameworkExpanded * compressedFilesCoefficient);
             var bitSizeRedistributablesCompressedAndExpanded = (long)(bitSizeRedistributables * 3);
             var bitSizeDataCompressedAndExpanded = (long)(bitSizeData * 4.5);
 
@@ -158,7 +158,7 @@ namespace Installer.Models
 
         private bool TryGetExternalFileLength(ExternalFilesEnum externalFile, out long length)
         {
-            string sourceUrl = ExternalFileInfo.GetSourceUrl(externalFile, _appInstallInfo, _installerInfo, ApplicationHelper.Data.UninstallerFolderPath, _isRepair);
+            string sourceUrl = ExternalFileInfo.GetSourceUrl(externalFile, _appInstallInfo, _installerInfo, ApplicationHelper.Data.UninstallerFolderPath, IsRepair);
             if (!WebHelper.TryGetContentLengthFromUrl(sourceUrl, out length, out Exception exception))
             {
                 string errorMessage = $"Error while getting size [{sourceUrl}]";
@@ -317,7 +317,7 @@ namespace Installer.Models
             });
         }
 
-        private void ReinitPluginSevice()
+        private void ReinitPluginService()
         {
             if (ApplicationHelper.Data.Settings.IsPlugin)
             {
@@ -374,10 +374,10 @@ namespace Installer.Models
                 ((AppInstallInfo)_appInstallInfo).AppendFolderPathToAllUrls(setupFolder);
             }
 
-            string installeInfo = ApplicationHelper.Data.IsEmbeddedInstaller
+            string installerInfoUrl = ApplicationHelper.Data.IsEmbeddedInstaller
                 ? Path.Combine(setupFolder, "InstallerInfo.xml")
                 : _appInstallInfo.InstallerInfoUrl;
-            _installerInfo = WebHelper.GetXmlData<InstallerInfo>(installeInfo);
+            _installerInfo = WebHelper.GetXmlData<InstallerInfo>(installerInfoUrl);
 
             if (_installerInfo == null || !_installerInfo.IsValid())
             {
@@ -437,14 +437,14 @@ namespace Installer.Models
                     BeginInstall();
                     break;
                 case InstallActionEnum.Repair:
-                    if (TryRunUninstaler("/repair"))
+                    if (TryRunUninstaller("/repair"))
                     {
                         return;
                     }
                     BeginInstall();
                     break;
                 case InstallActionEnum.Uninstall:
-                    if(TryRunUninstaler("/uninstall"))
+                    if(TryRunUninstaller("/uninstall"))
                     {
                         return;
                     }
@@ -613,7 +613,7 @@ namespace Installer.Models
 
         private bool IsNecessaryNetFrameworkInstalled()
         {
-            return RegistryHelper.IsNetFrameworkInstalled(_isRepair || _appInstallInfo == null ? _registryData.FrameworkVersion : _appInstallInfo.GetFrameworkVersion());
+            return RegistryHelper.IsNetFrameworkInstalled(IsRepair || _appInstallInfo == null ? _registryData.FrameworkVersion : _appInstallInfo.GetFrameworkVersion());
         }
 
         private void NavigateToComplete()
@@ -640,7 +640,7 @@ namespace Installer.Models
 
             if (ApplicationHelper.Data.Settings.IsPlugin)
             {
-                ReinitPluginSevice();
+                ReinitPluginService();
                 try
                 {
                     _pluginService.InstallPlugins(installedExePath);
@@ -726,7 +726,7 @@ namespace Installer.Models
 
             if (ApplicationHelper.Data.Settings.IsPlugin)
             {
-                ReinitPluginSevice();
+                ReinitPluginService();
                 try
                 {
                     var installedExePath = _registryData.GetInstalledExePath();
@@ -742,7 +742,7 @@ namespace Installer.Models
             NavigateToComplete();
         }
 
-        private bool TryRunUninstaler(string commandlineKey)
+        private bool TryRunUninstaller(string commandlineKey)
         {
             string installerLocalPath = ExternalFileInfo.GetFilePath(ApplicationHelper.Data.UninstallerFolderPath, ExternalFilesEnum.Installer);
             if(_registryData.InstallerVersion != null && ApplicationHelper.Data.InstallerVersion != _registryData.InstallerVersion && File.Exists(installerLocalPath))
@@ -940,7 +940,7 @@ namespace Installer.Models
 
         private bool OnRepairError(string errorString, Exception exception)
         {
-            if (!_isRepair || ApplicationHelper.Data.IsEmbeddedInstaller)
+            if (!IsRepair || ApplicationHelper.Data.IsEmbeddedInstaller)
             {
                 return false;
             }
