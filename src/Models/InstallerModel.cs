@@ -147,8 +147,8 @@ namespace Installer.Models
             }
 
             var compressedFilesCoefficient = isNetFrameworkInstallationNeeded ? 3 : 1;
-            var bitSizeFramework = (long)(bitSizeFrameworkExpanded * compressedFilesCoefficient);
-            var bitSizeRedistributablesCompressedAndExpanded = (long)(bitSizeRedistributables * 3);
+            var bitSizeFramework = bitSizeFrameworkExpanded * compressedFilesCoefficient;
+            var bitSizeRedistributablesCompressedAndExpanded = bitSizeRedistributables * 3;
             var bitSizeDataCompressedAndExpanded = (long)(bitSizeData * 4.5);
 
             RequiredSize = bitSizeFramework + bitSizeRedistributablesCompressedAndExpanded + bitSizeDataCompressedAndExpanded;
@@ -282,8 +282,8 @@ namespace Installer.Models
             if (ex is WebException webEx)
             {
                 var message = webEx.Status == WebExceptionStatus.ProtocolError
-                        ? $"{"Failed connect to server. Try again later.".Translate()}"
-                        : $"{"Please check your internet connection and try again.".Translate()}";
+                        ? "Failed connect to server. Try again later.".Translate()
+                        : "Please check your internet connection and try again.".Translate();
                 var caption = "We're having trouble connecting.".Translate();
                 MessageBox.Show(message, caption, MessageBoxButton.OK);
             }
@@ -528,14 +528,13 @@ namespace Installer.Models
 
         private void InitFile(ExternalFilesEnum fileId)
         {
-            bool isRepair = ApplicationHelper.Startup.IsRepair || _installAction == InstallActionEnum.Repair;
             _currentFile = new ExternalFileInfo(fileId,
                 _appInstallInfo,
                 _installerInfo,
                 ApplicationHelper.Data.TempFolderPath,
                 _registryData.InstallFolderPath,
                 ApplicationHelper.Data.UninstallerFolderPath,
-                isRepair);
+                IsRepair);
         }
 
         private void ProcessCurrentFile()
@@ -819,7 +818,7 @@ namespace Installer.Models
 
         private void RunInstalledApplication()
         {
-            ProcessHelper.RunProcessNoAdmin(Path.Combine(_registryData.GetInstalledExePath()));
+            ProcessHelper.RunProcessNoAdmin(_registryData.GetInstalledExePath());
         }
 
         public async Task Exit()
