@@ -1,3 +1,4 @@
+using Installer.Constants;
 using Installer.DataModels;
 using Installer.Enums;
 using Installer.Helpers;
@@ -204,7 +205,7 @@ namespace Installer.Models
             if (!ProcessHelper.IsRunFromTemp(ApplicationHelper.Data.TempFolderPath))
             {
                 var installerFileName = ApplicationHelper.Startup.IsRepair || ApplicationHelper.Startup.IsUninstall
-                    ? "Installer.exe"
+                    ? FileNames.Installer
                     : $"{ApplicationHelper.Data.Custom.ApplicationName}_Installer.exe";
                 if (!ProcessHelper.RunCopyFromTemp(ApplicationHelper.Data.TempFolderPath, installerFileName))
                 {
@@ -344,11 +345,11 @@ namespace Installer.Models
 
         private void InitInstallInfo()
         {
-            var appData = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ApplicationHelper.Data.Custom.ApplicationName, "Setup");
+            var appData = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ApplicationHelper.Data.Custom.ApplicationName, FileNames.SetupFolder);
             var setupFolder = ApplicationHelper.Data.IsEmbeddedInstaller
                 ? ApplicationHelper.Data.TempFolderPath
                 : appData;
-            string localInstallInfo = Path.Combine(setupFolder, "AppInstallInfo.xml");
+            string localInstallInfo = Path.Combine(setupFolder, FileNames.AppInstallInfoXml);
             if (ApplicationHelper.Data.IsEmbeddedInstaller)
             {
                 ResourceHelper.ExportEmbeddedTextResources(setupFolder);
@@ -375,7 +376,7 @@ namespace Installer.Models
             }
 
             string installerInfoUrl = ApplicationHelper.Data.IsEmbeddedInstaller
-                ? Path.Combine(setupFolder, "InstallerInfo.xml")
+                ? Path.Combine(setupFolder, FileNames.InstallerInfoXml)
                 : _appInstallInfo.InstallerInfoUrl;
             _installerInfo = WebHelper.GetXmlData<InstallerInfo>(installerInfoUrl);
 
@@ -437,14 +438,14 @@ namespace Installer.Models
                     BeginInstall();
                     break;
                 case InstallActionEnum.Repair:
-                    if (TryRunUninstaller("/repair"))
+                    if (TryRunUninstaller(CommandlineKeys.Repair))
                     {
                         return;
                     }
                     BeginInstall();
                     break;
                 case InstallActionEnum.Uninstall:
-                    if(TryRunUninstaller("/uninstall"))
+                    if(TryRunUninstaller(CommandlineKeys.Uninstall))
                     {
                         return;
                     }
@@ -570,14 +571,14 @@ namespace Installer.Models
                 File.Copy(_currentFile.DownloadFilePath, newInstallerPath, true);
                 FileSystemHelper.UnblockFile(newInstallerPath);
 
-                var argumentsList = new List<string> { "/selfupdated" };
+                var argumentsList = new List<string> { CommandlineKeys.SelfUpdated };
                 if (ApplicationHelper.Startup.IsUpdate)
                 {
-                    argumentsList.Add("/update");
+                    argumentsList.Add(CommandlineKeys.Update);
                 }
                 if (ApplicationHelper.Startup.IsLocalUrls)
                 {
-                    argumentsList.Add("/localurls");
+                    argumentsList.Add(CommandlineKeys.LocalUrls);
                 }
                 var arguments = ProcessHelper.GetArgsString(argumentsList);
 
@@ -748,7 +749,7 @@ namespace Installer.Models
             {
                 var runArguments = !ApplicationHelper.Startup.IsLocalUrls
                     ? commandlineKey
-                    : ProcessHelper.GetArgsString(commandlineKey, "/localurls");
+                    : ProcessHelper.GetArgsString(commandlineKey, CommandlineKeys.LocalUrls);
                 ProcessHelper.RunProcessExitCurrent(installerLocalPath, true, runArguments);
                 return true;
             }
@@ -945,7 +946,7 @@ namespace Installer.Models
             }
 
             LogHelper.Error($"{errorString} :[{LogHelper.ExceptionMessage(exception)}]");
-            ProcessHelper.RunProcessExitCurrent(ProcessHelper.GetCurrentProcessPath(), true, "/update");
+            ProcessHelper.RunProcessExitCurrent(ProcessHelper.GetCurrentProcessPath(), true, CommandlineKeys.Update);
             
             return true;
         }
