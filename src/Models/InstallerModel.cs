@@ -93,9 +93,9 @@ namespace Installer.Models
                 return true;
             }
 
-            long bitSizeFrameworkExpanded = 0;
-            long bitSizeRedistributables = 0;
-            long bitSizeData = 0;
+            long byteSizeFrameworkExpanded = 0;
+            long byteSizeRedistributables = 0;
+            long byteSizeData = 0;
 
             bool isNetFrameworkInstallationNeeded = !IsNecessaryNetFrameworkInstalled();
 
@@ -103,18 +103,18 @@ namespace Installer.Models
             {
                 if (isNetFrameworkInstallationNeeded)
                 {
-                    if (!ResourceHelper.TryGetEmbeddedResourceLength(ResourceHelper.FrameworkZipResourceName, out bitSizeFrameworkExpanded))
+                    if (!ResourceHelper.TryGetEmbeddedResourceLength(ResourceHelper.FrameworkZipResourceName, out byteSizeFrameworkExpanded))
                     {
                         return false;
                     }
                 }
 
-                if (!ResourceHelper.TryGetEmbeddedResourceLength(ResourceHelper.RedistributablesZipResourceName, out bitSizeRedistributables))
+                if (!ResourceHelper.TryGetEmbeddedResourceLength(ResourceHelper.RedistributablesZipResourceName, out byteSizeRedistributables))
                 {
                     return false;
                 }
 
-                if (!ResourceHelper.TryGetEmbeddedResourceLength(ResourceHelper.DataZipResourceName, out bitSizeData))
+                if (!ResourceHelper.TryGetEmbeddedResourceLength(ResourceHelper.DataZipResourceName, out byteSizeData))
                 {
                     return false;
                 }
@@ -130,29 +130,29 @@ namespace Installer.Models
 
                 if (isNetFrameworkInstallationNeeded)
                 {
-                    if (!TryGetExternalFileLength(ExternalFilesEnum.Framework, out bitSizeFrameworkExpanded))
+                    if (!TryGetExternalFileLength(ExternalFilesEnum.Framework, out byteSizeFrameworkExpanded))
                     {
                         return false;
                     }
                 }
 
-                if (!TryGetExternalFileLength(ExternalFilesEnum.Redistributables, out bitSizeRedistributables))
+                if (!TryGetExternalFileLength(ExternalFilesEnum.Redistributables, out byteSizeRedistributables))
                 {
                     return false;
                 }
 
-                if (!TryGetExternalFileLength(ExternalFilesEnum.Data, out bitSizeData))
+                if (!TryGetExternalFileLength(ExternalFilesEnum.Data, out byteSizeData))
                 {
                     return false;
                 }
             }
 
             var compressedFilesCoefficient = isNetFrameworkInstallationNeeded ? 3 : 1;
-            var bitSizeFramework = bitSizeFrameworkExpanded * compressedFilesCoefficient;
-            var bitSizeRedistributablesCompressedAndExpanded = bitSizeRedistributables * 3;
-            var bitSizeDataCompressedAndExpanded = (long)(bitSizeData * 4.5);
+            var byteSizeFramework = byteSizeFrameworkExpanded * compressedFilesCoefficient;
+            var byteSizeRedistributablesCompressedAndExpanded = byteSizeRedistributables * 3;
+            var byteSizeDataCompressedAndExpanded = (long)(byteSizeData * 4.5);
 
-            RequiredSize = bitSizeFramework + bitSizeRedistributablesCompressedAndExpanded + bitSizeDataCompressedAndExpanded;
+            RequiredSize = byteSizeFramework + byteSizeRedistributablesCompressedAndExpanded + byteSizeDataCompressedAndExpanded;
             
             return true;
         }
