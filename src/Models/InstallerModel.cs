@@ -761,7 +761,7 @@ namespace Installer.Models
         {
             string installedExePath = _registryData.GetInstalledExePath();
             _registryData.InstalledVersion = FileSystemHelper.GetFileVersion(installedExePath) ?? new Version();
-            Version frameworkVersion = ApplicationHelper.Startup.IsRepair || _installAction == InstallActionEnum.Repair
+            Version frameworkVersion = IsRepair
                 ? _registryData.FrameworkVersion
                 : _appInstallInfo.GetFrameworkVersion();
             _registryData.FrameworkVersion = frameworkVersion;
